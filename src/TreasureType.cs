@@ -1,0 +1,11 @@
+namespace Core
+{
+    /// <summary>
+    /// Kinds of treasure placed in the maze.
+    /// </summary>
+    public enum TreasureType
+    {
+        Chest,
+        Coin
+    }
+}
