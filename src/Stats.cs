@@ -68,6 +68,8 @@ namespace Core
 				// then scores joined by ':'.
 				var lines = data.Split('\n');
 				coins = int.Parse(lines[0]);
+				upgrades = new List<Upgrade>();
+				scores = new List<Score>();
 
 				if(lines.Length > 1 && !string.IsNullOrEmpty(lines[1]))
 				{
