@@ -147,8 +147,10 @@ namespace Core
 
         public void UnlockLevel(int id)
         {
-            // Throws for an unknown id.
-            Levels.FirstOrDefault(l => l.Id == id).Unlocked = true;
+            // An id the list does not hold unlocks nothing.
+            var level = Levels.FirstOrDefault(l => l.Id == id);
+            if (level != null)
+                level.Unlocked = true;
         }
     }
 

@@ -26,6 +26,16 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void ScoresOfTheLastLevelAreReadAndSaved()
+        {
+            var game = Play.Session("0\n\n2;0;0;3;20;18;25;1000;0");
+            game.LoadLevel(2);
+            Play.Walk(game, Play.Route(game));
+
+            Assert.Equal(new[] {"2;0", "2;0"}, Play.Scores().Select(s => s[0] + ";" + s[8]));
+        }
+
+        [Fact]
         public void EachRunInOneProcessSavesOnlyItsOwnScore()
         {
             var game = Play.Session();
