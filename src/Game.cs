@@ -121,8 +121,8 @@ namespace Core
                 ms.RegisterLogger(Log);
                 var shortestPath = new List<Vector2>(ms.Solve(grid));
                 // The chest route is start to chest plus chest to finish, so it is never shorter
-                // than the direct route.
-                var shortestPathWithChest = new List<Vector2>(ms.Solve(grid, true));
+                // than the direct route. Without a chest it is the direct route.
+                var shortestPathWithChest = new List<Vector2>(ms.Solve(grid, grid.GetChest() != null));
                 // The coin count is taken now, before any coin is collected and turned back into
                 // floor.
                 var treasure = grid.GetTiles().Count(t => t.Type == TileType.Coin);

@@ -135,8 +135,8 @@ namespace Core
         }
 
         /// <summary>
-        /// Start, finish and chest are cached from tile types after generation. If a type is
-        /// missing, the previous maze's tile stays cached.
+        /// Start, finish and chest are cached from tile types after generation. A maze without a
+        /// chest leaves GetChest null.
         /// </summary>
         public void Generate(Vector2 size, MazeType type, int seed, bool spawnTreasures = true)
         {
@@ -147,6 +147,7 @@ namespace Core
             mg.RegisterLogger(Log);
             tiles = mg.GenerateGrid(size, type, seed, spawnTreasures);
             Seed = mg.Seed;
+            chest = null;
 
             Tile t;
             for (var x = tiles.GetLowerBound(0); x <= tiles.GetUpperBound(0); x++)
@@ -284,7 +285,7 @@ namespace Core
             if (markedTreasure != null)
             {
                 Tile t;
-                if (SameLocation(location, chest.Location, tolerance))
+                if (chest != null && SameLocation(location, chest.Location, tolerance))
                 {
                     t = chest;
                     markedTreasure.Invoke(t.Location, TreasureType.Chest);
@@ -308,7 +309,7 @@ namespace Core
             Tile t;
             if (collectedTreasure != null)
             {
-                if (SameLocation(location, chest.Location, tolerance))
+                if (chest != null && SameLocation(location, chest.Location, tolerance))
                 {
                     t = chest;
                     collectedTreasure.Invoke(t.Location, TreasureType.Chest);

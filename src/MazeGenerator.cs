@@ -101,7 +101,8 @@ namespace Core
 
 			// Start and finish are placed first so treasure only lands on remaining Floor tiles.
 			SetStartAndFinish();
-			SpawnTreasures();
+			if (spawnTreasures)
+				SpawnTreasures();
 
 			return tiles;
 		}

@@ -64,5 +64,22 @@ namespace Core.Tests
             Assert.Equal("4", score[4]);
             Assert.Equal("1", score[8]);
         }
+
+        [Fact]
+        public void EndlessRunHasNoTreasureAndStillFinishes()
+        {
+            var game = Play.Session(mode: GameMode.Endless);
+            var collected = 0;
+            game.RegisterCollectedTreasureCallback((location, type) => collected++);
+            game.LoadLevel(0);
+            Assert.DoesNotContain(game.GetTiles(), t => t.Type == TileType.Chest || t.Type == TileType.Coin);
+
+            Play.Walk(game, Play.Route(game));
+
+            Assert.Contains(Play.Log, l => l.StartsWith("reached finish"));
+            Assert.Equal(0, collected);
+            var score = Assert.Single(Play.Scores());
+            Assert.Equal(new[] {"0", "0", "0"}, new[] {score[1], score[2], score[3]});
+        }
     }
 }
