@@ -164,25 +164,24 @@ namespace Core
         }
 
         /// <summary>
-        /// Each of these setters turns the old special tile into floor but leaves the cached
-        /// reference unchanged.
+        /// Each of these setters turns the old special tile into floor and caches the new one.
         /// </summary>
         public void SetStart(Vector2 location)
         {
             GetStart().Type = TileType.Floor;
-            GetTile(location).Type = TileType.Start;
+            (start = GetTile(location)).Type = TileType.Start;
         }
 
         public void SetFinish(Vector2 location)
         {
             GetFinish().Type = TileType.Floor;
-            GetTile(location).Type = TileType.Finish;
+            (finish = GetTile(location)).Type = TileType.Finish;
         }
 
         public void SetChest(Vector2 location)
         {
             GetChest().Type = TileType.Floor;
-            GetTile(location).Type = TileType.Chest;
+            (chest = GetTile(location)).Type = TileType.Chest;
         }
 
         public Tile GetTile(int x, int y)

@@ -47,6 +47,22 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void SettersMoveTheStartFinishAndChest()
+        {
+            var grid = new Grid();
+            grid.Generate(new Vector2(10, 10), MazeType.Prim, 5);
+            var old = new[] {grid.GetStart(), grid.GetFinish(), grid.GetChest()};
+
+            grid.SetStart(new Vector2(4, 4));
+            grid.SetFinish(new Vector2(5, 5));
+            grid.SetChest(new Vector2(6, 6));
+
+            Assert.All(old, t => Assert.Equal(TileType.Floor, t.Type));
+            Assert.Equal(new[] {"4:4 Start", "5:5 Finish", "6:6 Chest"},
+                new[] {grid.GetStart(), grid.GetFinish(), grid.GetChest()}.Select(t => t.Location + " " + t.Type));
+        }
+
+        [Fact]
         public void DirectionsCountTheirBitsAndKnowOpposites()
         {
             Assert.Equal(2u, (Direction.Left | Direction.Up).Count());
