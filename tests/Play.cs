@@ -83,7 +83,8 @@ namespace Core.Tests
         }
 
         /// <summary>
-        /// Start, the route marked tile by tile, then the player moved until the run stops.
+        /// Start, the route marked tile by tile, then the player moved until the run stops. Before
+        /// each step the walls and the border of the head are tried: they must mark nothing.
         /// </summary>
         public static void Walk(Game game, IEnumerable<Tile> route)
         {
@@ -91,6 +92,9 @@ namespace Core.Tests
             var head = Find(game, TileType.Start);
             foreach (var tile in route)
             {
+                for (var i = 0; i < 4; i++)
+                    if (head.Neighbours[i] == null)
+                        game.FlagNeighbour((Direction) (1 << i), TileFlag.Marked);
                 game.FlagNeighbour(Step(head, tile), TileFlag.Marked);
                 head = tile;
             }

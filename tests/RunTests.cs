@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Core;
@@ -21,21 +20,9 @@ namespace Core.Tests
                 .ToList();
             Assert.Contains(treasure, t => t.StartsWith("Coin"));
 
-            game.Start();
-            var head = Play.Find(game, TileType.Start);
-            foreach (var tile in route)
-            {
-                // Walls and the border are tried first: they must mark nothing.
-                for (var i = 0; i < 4; i++)
-                    if (head.Neighbours[i] == null)
-                        game.FlagNeighbour((Direction) (1 << i), TileFlag.Marked);
-                game.FlagNeighbour(Play.Step(head, tile), TileFlag.Marked);
-                head = tile;
-            }
-            Assert.True(game.Finished);
-            for (var tick = 0; game.Running && tick < 100000; tick++)
-                game.MoveToNextWaypoint();
+            Play.Walk(game, route);
 
+            Assert.True(game.Finished);
             var finish = Play.Find(game, TileType.Finish).Location;
             Assert.Contains(Play.Log, l => l.StartsWith("reached finish"));
             Assert.Equal(finish.ToString(), game.GetPlayerTargetLocation().ToString());
