@@ -303,11 +303,13 @@ namespace Core
         }
 
         /// <summary>
-        /// Scoring happens when the finish is marked, not when it is reached. The path length is
-        /// the player's planned path at that moment.
+        /// Scoring happens when the finish is first marked, not when it is reached. The path length
+        /// is the player's planned path at that moment.
         /// </summary>
         private void MarkedFinish()
         {
+            if (markedFinish)
+                return;
             markedFinish = true;
             score.Stop(player.Path.Count, player.IsDead);
             stats.AddScore(score);

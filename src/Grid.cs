@@ -308,7 +308,8 @@ namespace Core
             Tile t;
             if (collectedTreasure != null)
             {
-                if (chest != null && SameLocation(location, chest.Location, tolerance))
+                if (chest != null && chest.Type == TileType.Chest &&
+                    SameLocation(location, chest.Location, tolerance))
                 {
                     t = chest;
                     collectedTreasure.Invoke(t.Location, TreasureType.Chest);

@@ -48,7 +48,7 @@ namespace Core
         public void LoadData(string path)
         {
             Log("loading levelOverview from file");
-            using (var fs = new FileStream(path, FileMode.Open))
+            using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             using (var sr = new StreamReader(fs))
             {
                 string line;

@@ -38,8 +38,9 @@ namespace Core
         }
 
         /// <summary>
-        /// Moves MovementSpeed units along the unit vector to the target. Example: diff (3,4), dist
-        /// 5, speed 1 gives a step of (0.6,0.8). At zero distance the division gives NaN.
+        /// Moves MovementSpeed units along the unit vector to the target, or only the rest of the
+        /// way when it is nearer. Example: diff (3,4), dist 5, speed 1 gives a step of (0.6,0.8).
+        /// At zero distance the division gives NaN.
         /// </summary>
         public void MoveTowards(Vector2 target)
         {
@@ -50,8 +51,8 @@ namespace Core
             float directionX = diff.X/dist;
             float directionY = diff.Y/dist;
 
-            Location.X += (directionX*MovementSpeed);
-            Location.Y += (directionY*MovementSpeed);
+            Location.X += (directionX*Math.Min(MovementSpeed, dist));
+            Location.Y += (directionY*Math.Min(MovementSpeed, dist));
         }
 
         public void MoveTowards(Vector2f target)

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Core;
@@ -21,7 +22,11 @@ namespace Core.Tests
             var lines = File.ReadAllLines(Play.LevelFile);
             Assert.Equal(lines, game.GetAllLevels().Select(Line));
             game.LoadLevelOverviewFromString("");
-            game.LoadLevelOverview(Play.LevelFile);
+            var readOnly = Path.Combine(Path.GetTempPath(), "core-tests-levels-" + Environment.ProcessId + ".txt");
+            File.Copy(Play.LevelFile, readOnly, true);
+            File.SetAttributes(readOnly, FileAttributes.ReadOnly);
+            game.LoadLevelOverview(readOnly);
+            File.Delete(readOnly);
             Assert.Equal(lines, game.GetAllLevels().Select(Line));
             Assert.Equal(new[] {true, false, false}, game.GetAllLevels().Select(l => l.Unlocked));
 

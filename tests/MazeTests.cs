@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Core;
 using Xunit;
 
@@ -44,6 +45,8 @@ namespace Core.Tests
 
             var again = new MazeGenerator().GenerateGrid(size, type, game.GetSeed()).Cast<Tile>();
             Assert.Equal(tiles.Select(t => t.Directions + " " + t.Type), again.Select(t => t.Directions + " " + t.Type));
+            // 75% of a 3x3 diagonal is farther than its corner tiles lie apart.
+            Assert.True(Task.Run(() => new MazeGenerator().GenerateGrid(new Vector2(3, 3), type, 1)).Wait(5000));
         }
 
         [Fact]

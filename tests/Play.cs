@@ -66,13 +66,14 @@ namespace Core.Tests
         }
 
         /// <summary>
-        /// The tiles of the shortest route, the start left out and the finish last.
+        /// The tiles of the shortest route to the given tile (the finish by default), the start left
+        /// out.
         /// </summary>
-        public static List<Tile> Route(Game game)
+        public static List<Tile> Route(Game game, TileType to = TileType.Finish)
         {
             var parents = Reach(game);
             var route = new List<Tile>();
-            for (var tile = Find(game, TileType.Finish); parents[tile] != null; tile = parents[tile])
+            for (var tile = Find(game, to); parents[tile] != null; tile = parents[tile])
                 route.Insert(0, tile);
             return route;
         }

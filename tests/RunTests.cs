@@ -42,6 +42,8 @@ namespace Core.Tests
         public void PlayerWhoRunsOutOfRouteDiesAndTheFailedScoreIsSaved()
         {
             var game = Play.Session();
+            // A speed that does not divide one cell must still land on every waypoint.
+            game.SetPlayerMovementSpeed(0.3f);
             game.LoadLevel(0);
             Play.Walk(game, Play.Route(game).Take(3));
 
@@ -50,6 +52,23 @@ namespace Core.Tests
             var score = Assert.Single(Play.Scores());
             Assert.Equal("4", score[4]);
             Assert.Equal("1", score[8]);
+        }
+
+        [Fact]
+        public void WalkingOverTheChestAgainCollectsItOnce()
+        {
+            var game = Play.Session();
+            var chests = 0;
+            game.RegisterCollectedTreasureCallback((location, type) => chests += type == TreasureType.Chest ? 1 : 0);
+            game.LoadLevel(0);
+            var route = Play.Route(game, TileType.Chest);
+            route.Add(route[route.Count - 2]);
+            route.Add(route[route.Count - 2]);
+
+            Play.Walk(game, route);
+
+            Assert.Contains("player died", Play.Log);
+            Assert.Equal(1, chests);
         }
 
         [Fact]
