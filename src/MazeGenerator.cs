@@ -155,11 +155,11 @@ namespace Core
 			// grid that is about 10.6.
 			var maxDistance = Vector2.Distance(new Vector2(0, 0), new Vector2(width, height));
 			var currentDistance = Vector2.Distance(new Vector2(startX, startY), new Vector2(finishX, finishY));
+			var farthestTiles = Vector2.Distance(new Vector2(0, 0), new Vector2(width - 1, height - 1));
 
 			// side is never changed, so only the left-to-right placement runs; a grid too small
 			// to reach 75% takes its farthest tiles instead.
-			while(currentDistance < Math.Min(maxDistance*0.75,
-				Vector2.Distance(new Vector2(0, 0), new Vector2(width - 1, height - 1))))
+			while(currentDistance < Math.Min(maxDistance*0.75, farthestTiles))
 			{
 				switch(side)
 				{

@@ -50,9 +50,10 @@ namespace Core
 
             float directionX = diff.X/dist;
             float directionY = diff.Y/dist;
+            var step = Math.Min(MovementSpeed, dist);
 
-            Location.X += (directionX*Math.Min(MovementSpeed, dist));
-            Location.Y += (directionY*Math.Min(MovementSpeed, dist));
+            Location.X += (directionX*step);
+            Location.Y += (directionY*step);
         }
 
         public void MoveTowards(Vector2f target)
