@@ -107,7 +107,7 @@ namespace Core
 			return tiles;
 		}
 
-		void Initialize(int widht, int height, int seed)
+		void Initialize(int width, int height, int seed)
 		{
 			if(seed == 0)
 			{
@@ -124,13 +124,13 @@ namespace Core
 			}
 
 			this.height = height;
-			this.width  = widht;
+			this.width  = width;
 
 			// Every tile starts with no passages; Directions == 0 means unvisited for all
 			// generators.
-			tiles = new Tile[widht, height];
+			tiles = new Tile[width, height];
 
-			for (var x = 0; x < widht; x++) 
+			for (var x = 0; x < width; x++) 
 			{
 				for(var y = 0; y < height; y++)
 				{
@@ -369,9 +369,9 @@ namespace Core
 					// Hunt: the first unvisited tile touching a visited one is joined to it and
 					// becomes the new walk position.
 					var unvisitedWithVisitedNeighbours = unvisitedTiles.First(
-							uvisited => {
-								if(uvisited.Directions == 0)
-									return (visitedNeighbours = VisitedNeighbours(uvisited.Location).ToList()).Any();
+							unvisitedTile => {
+								if(unvisitedTile.Directions == 0)
+									return (visitedNeighbours = VisitedNeighbours(unvisitedTile.Location).ToList()).Any();
 								return false;
 							});
 

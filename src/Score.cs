@@ -11,7 +11,7 @@ namespace Core
         private bool failed;
         private bool foundChest = false;
         private int foundCoins = 0;
-        private int foundPathLenght = 0;
+        private int foundPathLength = 0;
         public int levelId;
         private int maxCoins;
         private int shortestPathLength;
@@ -53,7 +53,7 @@ namespace Core
         public void Stop(int foundPath, bool failed = false)
         {
             time = stopwatch.ElapsedMilliseconds;
-            foundPathLenght = foundPath;
+            foundPathLength = foundPath;
             this.failed = failed;
             CalcScore();
         }
@@ -70,7 +70,7 @@ namespace Core
                 // Path length as a percentage of the shortest route. For example, 23 steps against
                 // 20 gives 115, which still earns the distance star. A zero shortest length
                 // produces infinity or NaN.
-                var distanceMultiplier = foundPathLenght / (float) shortestPathLength * 100f;
+                var distanceMultiplier = foundPathLength / (float) shortestPathLength * 100f;
                 if (foundChest) stars++;
                 if (distanceMultiplier <= 115) stars++;
             }
@@ -96,7 +96,7 @@ namespace Core
             foundChest = int.Parse(tmp[1]) == 1;
             foundCoins = int.Parse(tmp[2]);
             maxCoins = int.Parse(tmp[3]);
-            foundPathLenght = int.Parse(tmp[4]);
+            foundPathLength = int.Parse(tmp[4]);
             shortestPathLength = int.Parse(tmp[5]);
             shortestPathWithChestLength = int.Parse(tmp[6]);
             // Time is stored in whole milliseconds, so it must parse as an int.
@@ -108,7 +108,7 @@ namespace Core
         {
             var data = string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}",
                 levelId, foundChest ? 1 : 0, foundCoins, maxCoins,
-                foundPathLenght, shortestPathLength, shortestPathWithChestLength,
+                foundPathLength, shortestPathLength, shortestPathWithChestLength,
                 time, failed ? 1 : 0);
 
             return data;
