@@ -219,7 +219,7 @@ namespace Core
             if (!IsOutOfBounds(location))
             {
                 var tile = GetTile(location);
-                var wasCoin = false;
+                var changed = false;
 
                 // Reaching this branch needs InitializeLastCurrentTile or FlagNeighbour to have
                 // set lastCurrentTile.
@@ -251,19 +251,18 @@ namespace Core
                     }
                     else
                     {
-                        // Despite its name, this flag just means the tile was changed and must be
-                        // reported. It is set for every marked tile that is not the finish.
-                        wasCoin = true;
+                        // Every marked tile that is not the finish is reported.
+                        changed = true;
                         CheckForTreasure(location);
                     }
                 }
                 else if (SameLocation(playerLocation, location, tolerance))
                 {
                     tile.Flag = TileFlag.Floor;
-                    wasCoin = true;
+                    changed = true;
                 }
 
-                if (wasCoin && tileChanged != null)
+                if (changed && tileChanged != null)
                 {
                     tileChanged.Invoke(new TileChangedInfo
                     {
