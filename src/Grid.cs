@@ -123,13 +123,9 @@ namespace Core
             var result = new List<Tile>();
             if (tiles != null)
             {
-                Tile t;
                 for (var x = tiles.GetLowerBound(0); x <= tiles.GetUpperBound(0); x++)
                     for (var y = tiles.GetLowerBound(1); y <= tiles.GetUpperBound(1); y++)
-                    {
-                        t = tiles[x, y];
-                        result.Add(t);
-                    }
+                        result.Add(tiles[x, y]);
             }
             return result;
         }
@@ -285,8 +281,7 @@ namespace Core
                 Tile t;
                 if (chest != null && SameLocation(location, chest.Location, tolerance))
                 {
-                    t = chest;
-                    markedTreasure.Invoke(t.Location, TreasureType.Chest);
+                    markedTreasure.Invoke(chest.Location, TreasureType.Chest);
                 }
                 else if ((t = GetTiles()
                     .Where(t2 => t2.Type == TileType.Coin)

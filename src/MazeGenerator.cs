@@ -346,7 +346,7 @@ namespace Core
 			// Loops until no tile is still without passages.
 			while(unvisitedTiles.Any(t => t.Directions == 0))
 			{
-				var unvisited = UnvisitedNeighbours(new Vector2(currentLocation.X, currentLocation.Y));			
+				var unvisited = UnvisitedNeighbours(currentLocation);			
 				var randomNeighbours = unvisited.OrderBy(d => rnd.Next());
 
 				if(randomNeighbours.Any())
@@ -460,8 +460,7 @@ namespace Core
 		/// </summary>
 		int GetTilePassages(Vector2 location)
 		{
-			Tile tile = tiles[location.X,location.Y];
-			return tile.Directions;
+			return tiles[location.X,location.Y].Directions;
 		}
 	}
 }

@@ -106,12 +106,10 @@ namespace Core
 
         public string GetDataAsString()
         {
-            var data = string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}",
+            return string.Format("{0};{1};{2};{3};{4};{5};{6};{7};{8}",
                 levelId, foundChest ? 1 : 0, foundCoins, maxCoins,
                 foundPathLength, shortestPathLength, shortestPathWithChestLength,
                 time, failed ? 1 : 0);
-
-            return data;
         }
     }
 }

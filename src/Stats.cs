@@ -79,7 +79,7 @@ namespace Core
 						var upgrade = upgradeString.Split(';');
 						var u = new Upgrade();
 						u.Id = int.Parse(upgrade[0]);
-						u.Bought = int.Parse(upgrade[1]) == 1 ? true : false;
+						u.Bought = int.Parse(upgrade[1]) == 1;
 
 						upgrades.Add(u);
 					}

@@ -35,7 +35,7 @@ namespace Core
 		/// </summary>
 		public static uint Count (this Direction direction)
 		{
-			uint uintValue = (uint)(int)direction;
+			uint uintValue = (uint)direction;
 			uintValue -= (uintValue >> 1) & 0x55555555u;
 			uintValue = (uintValue & 0x33333333u) + ((uintValue >> 2) & 0x33333333u);
 			var count = (((uintValue + (uintValue >> 4)) & 0x0F0F0F0F) * 0x01010101) >> 24;
