@@ -272,12 +272,12 @@ namespace Core
 				Vector2 t2 = null;
 				var neighbourDirection = t.Directions;
 
-				// Only single-bit values are dead ends; 1 and 2 are horizontal, 4 and 8 vertical.
-				if(neighbourDirection == 1 || neighbourDirection == 2)
+				// Only single-bit values are dead ends; Left and Right are horizontal, Up and Down vertical.
+				if(neighbourDirection == (int)Direction.Left || neighbourDirection == (int)Direction.Right)
 				{
 					t2 = new Vector2(t.Location.X + OppositeDirection[(Direction)neighbourDirection], t1.Y);
 				}
-				else if(neighbourDirection == 4 || neighbourDirection == 8)
+				else if(neighbourDirection == (int)Direction.Up || neighbourDirection == (int)Direction.Down)
 				{
 					t2 = new Vector2(t.Location.X, t.Location.Y + OppositeDirection[(Direction)neighbourDirection]);
 				}
